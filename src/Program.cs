@@ -49,9 +49,7 @@ namespace Brivalin.swf_code_fixer
                                 // nothing is removed.
                                 if (line.StartsWith("L"))
                                 {
-                                    // This is a prefix test, so a target of "L1" also matches
-                                    // "L10".
-                                    if (line.StartsWith(Jump))
+                                    if (line.StartsWith(Jump + ":"))
                                         end = j;
 
                                     break;
