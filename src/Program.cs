@@ -39,7 +39,7 @@ namespace Brivalin.swf_code_fixer
                                 continue;
 
                             // For example, "jump L5" becomes "L5".
-                            string Jump = line.Replace(" ", "").Replace("jump", "");
+                            string target = line.Replace(" ", "").Replace("jump", "");
 
                             int start = j, end = -1;
                             for (; j < lines.Length; j++)
@@ -49,7 +49,7 @@ namespace Brivalin.swf_code_fixer
                                 // nothing is removed.
                                 if (line.StartsWith("L"))
                                 {
-                                    if (line.StartsWith(Jump + ":"))
+                                    if (line.StartsWith(target + ":"))
                                         end = j;
 
                                     break;
