@@ -63,7 +63,7 @@ namespace Brivalin.swf_code_fixer
                             // lines after it, and keeps the label. For example, a jump at 3 with
                             // its label at 6 removes lines 3 to 5.
                             list.RemoveRange(start, end - start);
-                            lines = (list.ToArray(typeof(string)) as string[]);
+                            lines = list.ToArray(typeof(string)) as string[];
                             replaced = true;
                             // The removal shifts indices, so the scan restarts on the new array.
                             // The do-loop repeats until a full pass removes nothing.
